@@ -36,24 +36,13 @@ namespace GBArchitecture
             this.IsMouseVisible = true;
 
             // Allow level files to be dragged and dropped onto the game window
-            System.Windows.Forms.Form gameForm = (System.Windows.Forms.Form)System.Windows.Forms.Control.FromHandle(this.Window.Handle);
-            gameForm.AllowDrop = true;
-            gameForm.DragEnter += new System.Windows.Forms.DragEventHandler(gameForm_DragEnter);
-            gameForm.DragDrop += new System.Windows.Forms.DragEventHandler(gameForm_DragDrop);
+            this.Window.FileDrop += gameForm_DragDrop;
             base.Initialize();
         }
 
-        private void gameForm_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
+        private void gameForm_DragDrop(object sender, FileDropEventArgs e)
         {
-            if (e.Data.GetDataPresent(System.Windows.Forms.DataFormats.FileDrop))
-            {
-                e.Effect = System.Windows.Forms.DragDropEffects.Copy;
-            }
-        }
-
-        private void gameForm_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
-        {
-            string[] files = (string[])e.Data.GetData(System.Windows.Forms.DataFormats.FileDrop);
+            string[] files = e.Files;
 
             world.Initialize(files[0]);
         }

@@ -52,7 +52,7 @@ namespace GBArchitecture.Agents
         static Agent()
         {
             agentStatuses_ = new AgentData[5];
-            using(XmlReader reader = XmlReader.Create("Content\\AgentData.xml"))
+            using(XmlReader reader = XmlReader.Create("Content/AgentData.xml"))
             {
                 agentStatuses_ = IntermediateSerializer.Deserialize<AgentData[]>(reader, null);
             }
@@ -107,7 +107,7 @@ namespace GBArchitecture.Agents
         {
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
-            using (XmlWriter writer = XmlWriter.Create("Content\\AgentData.xml", settings))
+            using (XmlWriter writer = XmlWriter.Create("Content/AgentData.xml", settings))
             {
                 IntermediateSerializer.Serialize<AgentData[]>(writer, agentStatuses_, null);
             }

@@ -145,8 +145,8 @@ namespace GBArchitecture
         public void Initialize(string fileToLoad)
         {
             if(fileToLoad == "") fileToLoad = "default.txt";
-            if(!fileToLoad.Contains("C:\\"))
-                fileToLoad = "Content\\Levels\\" + fileToLoad;
+            if(!Path.IsPathRooted(fileToLoad))
+                fileToLoad = "Content/Levels/" + fileToLoad;
             agents.Clear();
             LoadMap(fileToLoad);
             PopulateWorld();
