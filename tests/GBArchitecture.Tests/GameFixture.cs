@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using GBArchitecture.Agents;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace GBArchitecture.Tests
@@ -22,6 +25,15 @@ namespace GBArchitecture.Tests
         internal static List<Agent> Agents()
         {
             return Field<List<Agent>>(World.globalWorld, "agents");
+        }
+
+        // Writes a square level and drops its file on the window, as a file manager does.
+        internal void Drop(params string[] rows)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "GBArchitectureTestLevel.txt");
+            File.WriteAllLines(file, new[] { rows.Length.ToString(), rows.Length.ToString() }.Concat(rows));
+            typeof(GameWindow).GetMethod("OnFileDrop", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Game.Window, new object[] { new FileDropEventArgs(new[] { file }) });
         }
 
         internal static T Field<T>(object owner, string name)

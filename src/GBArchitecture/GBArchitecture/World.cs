@@ -148,6 +148,7 @@ namespace GBArchitecture
             if(!Path.IsPathRooted(fileToLoad))
                 fileToLoad = "Content/Levels/" + fileToLoad;
             agents.Clear();
+            GoalSeeker.goals_.Clear();
             LoadMap(fileToLoad);
             PopulateWorld();
 
