@@ -18,6 +18,7 @@ namespace GBArchitecture.Agents
 
         Position start;
         Position end;
+        Texture2D blank;
 
         public class Position
         {
@@ -167,7 +168,7 @@ namespace GBArchitecture.Agents
 
                     hasMoved = true;
                 }
-                else
+                else if (end != null)
                 {
                     start = end;
                 }
@@ -208,7 +209,8 @@ namespace GBArchitecture.Agents
             Position[] temp = Waypoints.ToArray();
             Position[] pathArr = new Position[temp.Length + 1];
 
-            var blank = new Texture2D(cam.batch.GraphicsDevice, 1, 1);
+            if (blank == null)
+                blank = new Texture2D(cam.batch.GraphicsDevice, 1, 1);
 
             pathArr[0] = new Position(x, y);
             for (int i = 0; i < temp.Length; ++i)

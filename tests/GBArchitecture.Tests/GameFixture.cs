@@ -27,11 +27,11 @@ namespace GBArchitecture.Tests
             return Field<List<Agent>>(World.globalWorld, "agents");
         }
 
-        // Writes a square level and drops its file on the window, as a file manager does.
+        // Writes a level and drops its file on the window, as a file manager does.
         internal void Drop(params string[] rows)
         {
             string file = Path.Combine(Path.GetTempPath(), "GBArchitectureTestLevel.txt");
-            File.WriteAllLines(file, new[] { rows.Length.ToString(), rows.Length.ToString() }.Concat(rows));
+            File.WriteAllLines(file, new[] { rows[0].Split(' ').Length.ToString(), rows.Length.ToString() }.Concat(rows));
             typeof(GameWindow).GetMethod("OnFileDrop", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(Game.Window, new object[] { new FileDropEventArgs(new[] { file }) });
         }

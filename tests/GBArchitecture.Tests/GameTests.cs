@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using GBArchitecture.Agents;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content.Pipeline.Serialization.Intermediate;
 using Xunit;
 using Position = GBArchitecture.Agents.PlayerAgent.Position;
@@ -152,17 +153,51 @@ namespace GBArchitecture.Tests
         {
             fixture.Drop(house);
             fixture.Drop(
-                "1 1 1 1 1",
-                "1 0 20 0 1",
-                "1 0 0 0 1",
-                "1 2 0 0 1",
-                "1 1 1 1 1");
+                "1 1 1 1 1 1 1",
+                "1 0 0 0 0 20 1",
+                "1 2 0 0 0 0 1",
+                "1 1 1 1 1 1 1");
 
             Assert.Equal(2, GameFixture.Agents().Count);
             Assert.Equal(new[] { (int)World.GridElement.LUCAS, (int)World.GridElement.TOILET }, GoalSeeker.goals_.Select(goal => goal.type_).OrderBy(type => type));
+            Assert.True(World.globalWorld.IsWall(6, 2));
             World.globalWorld.Update(0.01);
             GoalSeeker seeker = GameFixture.Field<GoalSeeker>(GameFixture.Agents().OfType<PlayerAgent>().Single(), "goalSeeker");
             Assert.Equal((int)World.GridElement.TOILET, seeker.activeGoal_.type_);
+            Assert.Equal(new Position(5, 1), GameFixture.Field<Queue<Position>>(seeker.parent_, "Waypoints").Last());
+            // The only goal stays chosen when the need it lowers is already met.
+            World.globalWorld.Update(0.01);
+            Assert.Equal((int)World.GridElement.TOILET, seeker.activeGoal_.type_);
+        }
+
+        [Fact]
+        public void LucasKeepsLivingWithoutAPathOrAGoal()
+        {
+            // Lucas starts on the fridge's use cell; the toilet is walled in.
+            fixture.Drop(
+                "1 1 1 1 1 1 1",
+                "1 3 0 1 1 1 1",
+                "1 2 0 1 20 1 1",
+                "1 0 0 1 1 1 1",
+                "1 1 1 1 1 1 1");
+            PlayerAgent lucas = GameFixture.Agents().OfType<PlayerAgent>().Single();
+            lucas.active = true;
+            World.globalWorld.Update(0.4);
+            fixture.Game.RunOneFrame();
+            // Drawing him and his path makes no new texture each frame.
+            GraphicsDevice device = fixture.Game.GraphicsDevice;
+            int resources = GameFixture.Field<List<System.WeakReference>>(device, "_resources").Count;
+            fixture.Game.RunOneFrame();
+            Assert.Equal(resources, GameFixture.Field<List<System.WeakReference>>(device, "_resources").Count);
+
+            // A level without items gives Lucas no goal at all.
+            fixture.Drop(
+                "1 1 1 1",
+                "1 2 0 1",
+                "1 1 1 1");
+            GameFixture.Agents().Single().active = true;
+            World.globalWorld.Update(0.4);
+            fixture.Game.RunOneFrame();
         }
     }
 }

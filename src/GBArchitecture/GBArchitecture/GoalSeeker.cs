@@ -25,7 +25,7 @@ namespace GBArchitecture
                 myGoals_[i].CalculatePriority(this);
             }
             myGoals_.Sort();
-            if(activeGoal_ == myGoals_[myGoals_.Count-1])
+            if(myGoals_.Count > 1 && activeGoal_ == myGoals_[myGoals_.Count-1])
             {
                 for(int i = 0; i < activeGoal_.statusEffects_.Count; i++)
                 {
@@ -52,6 +52,8 @@ namespace GBArchitecture
 
         private void Act()
         {
+            if (activeGoal_ == null)
+                return;
             int x = activeGoal_.parent_.X + (int)Agent.agentStatuses_[activeGoal_.type_].pathOffset.X;
             int y = activeGoal_.parent_.Y + (int)Agent.agentStatuses_[activeGoal_.type_].pathOffset.Y;
 
@@ -127,7 +129,7 @@ namespace GBArchitecture
                     cam.batch.Draw(back_, new Rectangle(130, 31 * i + offset, 100, 20), Color.White);
                     cam.batch.Draw(bar_, new Rectangle(130, 31 * i + offset, (int) (status_[i] * 100f), 20), Color.White);
                 }
-                cam.batch.DrawString(cam.font, "Chosen Goal: "+activeGoal_.name_, new Vector2(0, 156), color_);
+                cam.batch.DrawString(cam.font, "Chosen Goal: "+(activeGoal_ == null ? "" : activeGoal_.name_), new Vector2(0, 156), color_);
             }
         }
 

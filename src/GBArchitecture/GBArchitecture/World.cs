@@ -158,7 +158,7 @@ namespace GBArchitecture
             TextReader text = new StreamReader(fileToLoad);
             int width = Convert.ToInt32(text.ReadLine());
             int height = Convert.ToInt32(text.ReadLine());
-            grid = new int[height, width];
+            grid = new int[width, height];
             string line;
             for(int curRow = 0; curRow < height; curRow++)
             {
@@ -196,12 +196,12 @@ namespace GBArchitecture
 
         public int Width
         {
-            get { return grid.GetLength(1); }
+            get { return grid.GetLength(0); }
         }
 
         public int Height
         {
-            get { return grid.GetLength(0); }
+            get { return grid.GetLength(1); }
         }
 
         public void LoadContent(ContentManager manager)
@@ -319,7 +319,7 @@ namespace GBArchitecture
         //x and y are in grid coordinates
         public bool IsWall(int x, int y)
         {
-            if (x < 0 || x >= grid.GetLength(1) || y < 0 || y >= grid.GetLength(0))
+            if (x < 0 || x >= grid.GetLength(0) || y < 0 || y >= grid.GetLength(1))
                 return true;
             if (grid[x, y] == (int)GridElement.WALL)
                 return true;
@@ -334,7 +334,7 @@ namespace GBArchitecture
         }
         public bool IsOffGrid(int x, int y)
         {
-            if (x < 0 || x >= grid.GetLength(1) || y < 0 || y >= grid.GetLength(0))
+            if (x < 0 || x >= grid.GetLength(0) || y < 0 || y >= grid.GetLength(1))
                 return true;
             return false;
         }
