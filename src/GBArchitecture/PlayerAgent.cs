@@ -210,7 +210,10 @@ namespace GBArchitecture.Agents
             Position[] pathArr = new Position[temp.Length + 1];
 
             if (blank == null)
+            {
                 blank = new Texture2D(cam.batch.GraphicsDevice, 1, 1);
+                blank.SetData(new[] { Microsoft.Xna.Framework.Color.White });
+            }
 
             pathArr[0] = new Position(x, y);
             for (int i = 0; i < temp.Length; ++i)
@@ -225,8 +228,6 @@ namespace GBArchitecture.Agents
 
                 cam.Transform(ref pos1);
                 cam.Transform(ref pos2);
-
-                blank.SetData(new[] { Microsoft.Xna.Framework.Color.White });
 
                 DrawLine(cam.batch, blank, 1, Microsoft.Xna.Framework.Color.Cyan, pos1, pos2);
             }

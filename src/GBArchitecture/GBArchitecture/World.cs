@@ -319,7 +319,7 @@ namespace GBArchitecture
         //x and y are in grid coordinates
         public bool IsWall(int x, int y)
         {
-            if (x < 0 || x >= grid.GetLength(0) || y < 0 || y >= grid.GetLength(1))
+            if (IsOffGrid(x, y))
                 return true;
             if (grid[x, y] == (int)GridElement.WALL)
                 return true;
