@@ -36,11 +36,11 @@ namespace GBArchitecture
             this.IsMouseVisible = true;
 
             // Allow level files to be dragged and dropped onto the game window
-            this.Window.FileDrop += gameForm_DragDrop;
+            this.Window.FileDrop += Window_FileDrop;
             base.Initialize();
         }
 
-        private void gameForm_DragDrop(object sender, FileDropEventArgs e)
+        private void Window_FileDrop(object sender, FileDropEventArgs e)
         {
             string[] files = e.Files;
 

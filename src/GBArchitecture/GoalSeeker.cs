@@ -113,7 +113,7 @@ namespace GBArchitecture
             parent_ = parent;
             myGoals_ = new List<Goal>();
             status_ = new List<float>();
-            for (int foo = 0; foo < 4; foo++)
+            for (int i = 0; i < 4; i++)
                 status_.Add(0);
         }
 

@@ -173,21 +173,21 @@ namespace GBArchitecture
         }
         void PopulateWorld()
         {
-            int height = grid.GetLength(0), width = grid.GetLength(1);
-            for(int y = 0; y < height; y++)
+            int width = grid.GetLength(0), height = grid.GetLength(1);
+            for(int x = 0; x < width; x++)
             {
-                for(int x = 0; x < width; x++)
+                for(int y = 0; y < height; y++)
                 {
-                    if(grid[y,x] >= (int) GridElement.FIRST_ITEM)
+                    if(grid[x,y] >= (int) GridElement.FIRST_ITEM)
                     {
-                        Agent tempAgent = AgentCreator.Create(grid[y,x], this, y, x, Agent.agentStatuses_[ grid[y, x] ].name);
+                        Agent tempAgent = AgentCreator.Create(grid[x,y], this, x, y, Agent.agentStatuses_[ grid[x, y] ].name);
                         if(contentManager != null)
                             tempAgent.LoadContent(contentManager);
                         if (tempAgent == null)
-                            throw new Exception("Invalid grid element at ("+y+", "+x+"): "+grid[y,x]);
+                            throw new Exception("Invalid grid element at ("+x+", "+y+"): "+grid[x,y]);
                         agents.Add(tempAgent);
 
-                        grid[y,x] = (int) GridElement.EMPTY;
+                        grid[x,y] = (int) GridElement.EMPTY;
                     }
 
                 }
@@ -271,14 +271,14 @@ namespace GBArchitecture
         {
             SpriteBatch batch = cam.batch;
             currentCamera = cam;
-            int height = grid.GetLength(0), width = grid.GetLength(1);
-            for (int y = 0; y < height; y++)
+            int width = grid.GetLength(0), height = grid.GetLength(1);
+            for (int x = 0; x < width; x++)
             {
-                for (int x = 0; x < width; x++)
+                for (int y = 0; y < height; y++)
                 {
-                    Vector2 pos = new Vector2(y * World.BLOCK_WIDTH, x * World.BLOCK_WIDTH);
+                    Vector2 pos = new Vector2(x * World.BLOCK_WIDTH, y * World.BLOCK_WIDTH);
                     cam.Transform(ref pos);
-                    if (grid[y, x] == (int)GridElement.EMPTY)
+                    if (grid[x, y] == (int)GridElement.EMPTY)
                     {
                         batch.Draw(floor, pos, null, Color.White, 0, new Vector2(), cam.Zoom, SpriteEffects.None, 0);
                     }
