@@ -94,7 +94,7 @@ namespace GBArchitecture.Agents
             foreach(AgentData.AgentAnimation animation in agentStatuses_[goalCreator.type_].animations)
             {
                 AnimatedTexture anim = new AnimatedTexture(new Vector2(), 0, 1, 0);
-                anim.Load(manager, animation.textureFile, animation.numFrames, 3);
+                anim.Load(manager, animation.textureFile, animation.numFrames, animation.framesPerSecond);
                 textures[animation.animationName] = anim;
                 if (currentTexture == null)
                 {

@@ -41,9 +41,9 @@ namespace GBArchitecture
             if(myGoals_.Count > 0 && activeGoal_ != myGoals_[myGoals_.Count-1])
             {
                 if (activeGoal_!=null)
-                    activeGoal_.basePriority_ = Math.Max(0, activeGoal_.basePriority_-0.5f);
+                    activeGoal_.basePriority_ = Math.Max(0, activeGoal_.basePriority_-inertia_);
                 activeGoal_ = myGoals_[myGoals_.Count - 1];
-                activeGoal_.basePriority_ = Math.Min(1, activeGoal_.basePriority_+0.5f);
+                activeGoal_.basePriority_ = Math.Min(1, activeGoal_.basePriority_+inertia_);
                 int x = activeGoal_.parent_.X + (int)Agent.agentStatuses_[activeGoal_.type_].pathOffset.X;
                 int y = activeGoal_.parent_.Y + (int)Agent.agentStatuses_[activeGoal_.type_].pathOffset.Y;
                 parent_.PathTo(x, y);
@@ -59,7 +59,7 @@ namespace GBArchitecture
 
             if(parent_.X == x && parent_.Y == y)
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < (int)stats.STAT_NUM; i++)
                     status_[i] = Math.Max(0, status_[i] + activeGoal_.statusEffects_[i] * 0.01f);
             }
         }
@@ -113,7 +113,7 @@ namespace GBArchitecture
             parent_ = parent;
             myGoals_ = new List<Goal>();
             status_ = new List<float>();
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < (int)stats.STAT_NUM; i++)
                 status_.Add(0);
         }
 

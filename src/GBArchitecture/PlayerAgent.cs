@@ -94,7 +94,7 @@ namespace GBArchitecture.Agents
             }
         }
 
-        public PlayerAgent(int x, int y, World parent) : base(x, y, parent, 2)
+        public PlayerAgent(int x, int y, World parent) : base(x, y, parent, (int)World.GridElement.LUCAS)
         {
             Waypoints = new Queue<Position>();
             timeSinceLastMovement = 0;
