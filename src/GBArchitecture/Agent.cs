@@ -51,7 +51,6 @@ namespace GBArchitecture.Agents
         public bool active;
         static Agent()
         {
-            agentStatuses_ = new AgentData[5];
             using(XmlReader reader = XmlReader.Create("Content/AgentData.xml"))
             {
                 agentStatuses_ = IntermediateSerializer.Deserialize<AgentData[]>(reader, null);

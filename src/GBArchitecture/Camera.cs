@@ -87,8 +87,8 @@ namespace GBArchitecture
         {
             rect.X = (int)(rect.X * zoom);
             rect.Y = (int)(rect.Y * zoom);
-            rect.X = (int)(rect.X - (int)origin.X);
-            rect.Y = (int)(rect.Y - (int)origin.Y);
+            rect.X = rect.X - (int)origin.X;
+            rect.Y = rect.Y - (int)origin.Y;
             rect.Width = (int)(rect.Width * zoom);
             rect.Height = (int)(rect.Height * zoom);
         }

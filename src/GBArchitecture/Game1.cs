@@ -42,9 +42,7 @@ namespace GBArchitecture
 
         private void Window_FileDrop(object sender, FileDropEventArgs e)
         {
-            string[] files = e.Files;
-
-            world.Initialize(files[0]);
+            world.Initialize(e.Files[0]);
         }
 
         protected override void LoadContent()

@@ -212,7 +212,7 @@ namespace GBArchitecture.Agents
             if (blank == null)
             {
                 blank = new Texture2D(cam.batch.GraphicsDevice, 1, 1);
-                blank.SetData(new[] { Microsoft.Xna.Framework.Color.White });
+                blank.SetData(new[] { Color.White });
             }
 
             pathArr[0] = new Position(x, y);
@@ -229,14 +229,14 @@ namespace GBArchitecture.Agents
                 cam.Transform(ref pos1);
                 cam.Transform(ref pos2);
 
-                DrawLine(cam.batch, blank, 1, Microsoft.Xna.Framework.Color.Cyan, pos1, pos2);
+                DrawLine(cam.batch, blank, 1, Color.Cyan, pos1, pos2);
             }
 
             goalSeeker.Draw(cam);
 
         }
 
-        public void DrawLine(SpriteBatch batch, Texture2D blank, float width, Microsoft.Xna.Framework.Color color, Vector2 point1, Vector2 point2)
+        public void DrawLine(SpriteBatch batch, Texture2D blank, float width, Color color, Vector2 point1, Vector2 point2)
         {
             var angle = (float)Math.Atan2(point2.Y - point1.Y, point2.X - point1.X);
             var length = Vector2.Distance(point1, point2);
