@@ -334,7 +334,7 @@ namespace GBArchitecture
         }
         public bool IsOffGrid(int x, int y)
         {
-            if (x < 0 || x >= grid.GetLength(0) || y < 0 || y >= grid.GetLength(1))
+            if (x < 0 || x >= Width || y < 0 || y >= Height)
                 return true;
             return false;
         }
